@@ -58,4 +58,19 @@ public enum GameFrameWorkManagerError
     /// No user signed-in.
     /// </summary>
     NotSignedIn,
+
+    /// <summary>
+    /// Information for the game; play goes on.
+    /// </summary>
+    Inform,
+
+    /// <summary>
+    /// Information for the game; play should pause until the player returns.
+    /// </summary>
+    InformAndPause,
+
+    /// <summary>
+    /// The cause of an earlier pause is solved; play can go on.
+    /// </summary>
+    InformAndContinue,
 }

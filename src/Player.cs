@@ -311,6 +311,7 @@ namespace TwinBee
             }
 
             GamePadState gamepadState = GamePad.GetState(controllerIndex);
+            isJumping = gamepadState.IsButtonDown(JumpButton);
 
             // Get analog horizontal movement.
 
@@ -693,9 +694,9 @@ namespace TwinBee
 
             // Plays at a tenth of full volume.
             if (playerLeft)
-                girlSound.Play(0.1f);
+                girlSound.Play(0.1f, 0.0f, 0.0f);
             else
-                boySound.Play(0.1f);
+                boySound.Play(0.1f, 0.0f, 0.0f);
         }
 
         #endregion

@@ -13,13 +13,6 @@ using Microsoft.Xna.Framework.Storage;
 namespace TwinBee
 {
     /// <summary>
-    /// delegate type which a game must define to recieve error callbacks
-    /// </summary>
-    /// <param name="error">type /severity of the error</param>
-    /// <param name="description">error specifics</param>
-    public delegate void GameFrameworkManagerErrorCallback(GameFrameWorkManagerError error, string description);
-
-    /// <summary>
     /// all relevant operations for a game type of application on the Xbox Platform
     /// </summary>
     public class XNAFramework
