@@ -1,0 +1,9 @@
+namespace TwinBee
+{
+    /// <summary>
+    /// What can kill a player; the level has none, so Player.OnKilled is passed null.
+    /// </summary>
+    class Enemy
+    {
+    }
+}
