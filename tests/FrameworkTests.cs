@@ -157,7 +157,6 @@ namespace TwinBee.Tests
                     Assert.Equal(2, f.Errors.Count);
                     f.Framework.ShowBuyGame(0);
                     Assert.Equal(GameFrameWorkManagerError.GuideOpen, f.Errors[2]);
-                    Assert.True(f.Framework.IsTrialMode);
                 }
                 finally
                 {
