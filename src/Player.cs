@@ -718,9 +718,9 @@ namespace TwinBee
             // One position is added per Draw call, so trail length is counted in drawn frames.
             trails.Insert(0, Position);
             Boolean ischeck = true;
-            // At most one entry is dropped per call, so after ghosting falls the list stays longer
-            // than ghosting. The test inside the loop limits how many entries are drawn.
-            if (trails.Count > ghosting)
+            // Entries past ghosting are dropped, so after ghosting falls the list is cut to the
+            // new length at once.
+            while (trails.Count > ghosting)
             {
                 trails.RemoveAt(trails.Count - 1);
             }

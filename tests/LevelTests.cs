@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Xunit;
@@ -93,10 +94,14 @@ namespace TwinBee.Tests
             Assert.True(f.Until(() => ghost.shield < 20, 10));
             f.Do(() => Assert.Equal(30, ghost.ghosting));
             Assert.True(f.Until(() => ghost.ghosting < 30, 30));
+            f.Frames(2);
             f.Do(() =>
             {
                 Assert.Equal(27, ghost.ghosting);
                 Assert.Equal(0.3f, ghost.hurt, 0.0001f);
+                // The trail, full at 30 before the hit, is cut to the new length.
+                FieldInfo trails = typeof(Player).GetField("trails", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.Equal(27, ((List<Vector2>)trails.GetValue(ghost)).Count);
             });
 
             using (VirtualPad pad = new VirtualPad(f))
