@@ -120,8 +120,8 @@ namespace TwinBee
         /// <param name="callback">the game error which is desired</param>
         public void SetErrorCallback(GameFrameworkManagerErrorCallback callback)
         {
-            // Update, ShowBuyGame and GetGamePlayer invoke the callback directly on most paths, so
-            // set it before calling them.
+            // ShowBuyGame and GetGamePlayer invoke the callback directly on most paths, so set it
+            // before calling them.
             errorCallback = callback;
         }
 
@@ -160,7 +160,8 @@ namespace TwinBee
                     disconnectedPlayers.Remove(disconnectedPlayers[i]);
                     // The message reads the player just appended at the end of the registered
                     // list, with controller numbers shown 1-based.
-                    errorCallback(GameFrameWorkManagerError.InformAndContinue, "Solution, Player " + registeredPlayers[registeredPlayers.Count - 1].PlayerIndex + " reconnected Controller " + ((int)registeredPlayers[registeredPlayers.Count - 1].ControllerIndex + 1));
+                    if (errorCallback != null)
+                        errorCallback(GameFrameWorkManagerError.InformAndContinue, "Solution, Player " + registeredPlayers[registeredPlayers.Count - 1].PlayerIndex + " reconnected Controller " + ((int)registeredPlayers[registeredPlayers.Count - 1].ControllerIndex + 1));
                
                     //reset since player might have moved
                     i--;
@@ -179,7 +180,8 @@ namespace TwinBee
                         //player signed in
                         registeredPlayers.Add(signedOutPlayers[i]);
                         signedOutPlayers.Remove(signedOutPlayers[i]);
-                        errorCallback(GameFrameWorkManagerError.InformAndContinue, "Solution, Player " + registeredPlayers[registeredPlayers.Count - 1].PlayerIndex + " using Controller " + ((int)registeredPlayers[registeredPlayers.Count - 1].ControllerIndex + 1) + " has Signed in to an Xbox Profile");
+                        if (errorCallback != null)
+                            errorCallback(GameFrameWorkManagerError.InformAndContinue, "Solution, Player " + registeredPlayers[registeredPlayers.Count - 1].PlayerIndex + " using Controller " + ((int)registeredPlayers[registeredPlayers.Count - 1].ControllerIndex + 1) + " has Signed in to an Xbox Profile");
                         i--;
                     }
                 }
@@ -195,7 +197,8 @@ namespace TwinBee
                 {
                     //this one has disconnected
                     disconnectedPlayers.Add(registeredPlayers[i]);
-                    errorCallback(GameFrameWorkManagerError.InformAndPause, "Error, Player " + registeredPlayers[i].PlayerIndex + " disconnected Controller " + ((int)registeredPlayers[i].ControllerIndex + 1));
+                    if (errorCallback != null)
+                        errorCallback(GameFrameWorkManagerError.InformAndPause, "Error, Player " + registeredPlayers[i].PlayerIndex + " disconnected Controller " + ((int)registeredPlayers[i].ControllerIndex + 1));
                     registeredPlayers.Remove(registeredPlayers[i]);
                     i--;
                 }
@@ -203,7 +206,8 @@ namespace TwinBee
                 {
                     //this one has signed out
                     signedOutPlayers.Add(registeredPlayers[i]);
-                    errorCallback(GameFrameWorkManagerError.InformAndPause, "Error, Player " + registeredPlayers[i].PlayerIndex + " using Controller " + ((int)registeredPlayers[i].ControllerIndex + 1) + " has Signed out of an Xbox Profile");
+                    if (errorCallback != null)
+                        errorCallback(GameFrameWorkManagerError.InformAndPause, "Error, Player " + registeredPlayers[i].PlayerIndex + " using Controller " + ((int)registeredPlayers[i].ControllerIndex + 1) + " has Signed out of an Xbox Profile");
                     registeredPlayers.Remove(registeredPlayers[i]);
                     i--;
                 }

@@ -71,6 +71,11 @@ namespace TwinBee.Tests
             {
                 f.Framework.ClearDisconnects();
                 Assert.Equal(0, f.Framework.RegisterPlayer(PlayerIndex.Two));
+                // With no error callback set, pad Two's absence is still noted, unreported.
+                f.Framework.SetErrorCallback(null);
+                try { f.Framework.Update(new GameTime()); }
+                finally { f.Framework.SetErrorCallback((error, message) => f.Errors.Add(error)); }
+                Assert.Equal(new[] { 0 }, f.Framework.GetDisconnectedList());
             });
         }
 
