@@ -315,6 +315,13 @@ namespace TwinBee
         {
             XNAFramework.strDevice = Guide.EndShowStorageDeviceSelector(result);
 
+            // A cancelled selector returns no device; the next GetStoragePath call asks again.
+            if (XNAFramework.strDevice == null)
+            {
+                XNAFramework.isAskingStorageDevice = false;
+                return;
+            }
+
             //the name of the game will be the folder
             XNAFramework.strContainer = XNAFramework.strDevice.OpenContainer(XNAFramework.GameName);
             // The container is assigned before hasStorageDevice, and hasStorageDevice before the

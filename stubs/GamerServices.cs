@@ -107,11 +107,16 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         /// <summary>
+        /// While true, the selector is cancelled as a player would, and hands back no device.
+        /// </summary>
+        public static bool CancelsStorageDeviceSelector { get; set; }
+
+        /// <summary>
         /// Picks this machine's one storage device at once and hands it to the callback.
         /// </summary>
         public static IAsyncResult BeginShowStorageDeviceSelector(AsyncCallback callback, object state)
         {
-            IAsyncResult result = Task.FromResult(new StorageDevice());
+            IAsyncResult result = Task.FromResult(CancelsStorageDeviceSelector ? null : new StorageDevice());
             callback(result);
             return result;
         }

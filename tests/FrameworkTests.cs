@@ -125,6 +125,10 @@ namespace TwinBee.Tests
                 // A new framework has no game name; Game1 sets its own again below.
                 Assert.Throws<InvalidOperationException>(() => new XNAFramework().GetStoragePath());
                 f.Framework.SetGameName("TwinBee");
+                // A cancelled selector gives no path, and the next call asks again.
+                Guide.CancelsStorageDeviceSelector = true;
+                try { Assert.Null(f.Framework.GetStoragePath()); }
+                finally { Guide.CancelsStorageDeviceSelector = false; }
                 Assert.Null(f.Framework.GetStoragePath());
             });
             string path = f.Do(() => f.Framework.GetStoragePath());
