@@ -297,7 +297,7 @@ namespace TwinBee
             // Scans PlayerIndex.One to Three only, and the last pad showing activity wins. Both
             // Player instances run this scan, so both follow the same controller and differ only
             // in which stick they read.
-            for (PlayerIndex index = PlayerIndex.One; index < PlayerIndex.One + 3; index++)
+            for (PlayerIndex index = PlayerIndex.One; index < PlayerIndex.Four; index++)
             {
                 // Activity means A, Start, or the left stick pushed past a squared length of 0.1,
                 // about 0.32 of full tilt. The right stick alone does not claim a pad.
@@ -438,20 +438,20 @@ namespace TwinBee
 
                 Rectangle bounds = BoundingRectangle;
 
-                int bottom = (int)Math.Ceiling(bounds.Bottom / (float)48);
+                int bottom = (int)Math.Ceiling(bounds.Bottom / (float)Tile.Height);
 
                 bottom = bottom - 1;
 
-                int left = (int)Math.Round(bounds.Left / (float)64);
+                int left = (int)Math.Round(bounds.Left / (float)Tile.Width);
 
                 if (flip == SpriteEffects.None)
                 {
-                    left = (int)Math.Floor(bounds.Left / (float)64);
+                    left = (int)Math.Floor(bounds.Left / (float)Tile.Width);
                     left = left - 1;
                 }
                 else
                 {
-                    left = (int)Math.Round(bounds.Left / (float)64);
+                    left = (int)Math.Round(bounds.Left / (float)Tile.Width);
                     left = left + 1;
                 }
 
@@ -493,9 +493,9 @@ namespace TwinBee
                     // Bounds are converted to tile coordinates with 64 by 48 tiles. The bottom
                     // edge is exclusive, so a bottom of 96 gives row 1 and a bottom of 100 gives
                     // row 2.
-                    int bottom = (int)Math.Ceiling(bounds.Bottom / (float)48);
+                    int bottom = (int)Math.Ceiling(bounds.Bottom / (float)Tile.Height);
                     bottom = bottom - 1;
-                    int left = (int)Math.Floor(bounds.Left / (float)64);
+                    int left = (int)Math.Floor(bounds.Left / (float)Tile.Width);
 
 
                     jumpStartPointX = left;
@@ -520,7 +520,7 @@ namespace TwinBee
                 {
                     // Launch speed fades along a power curve and reaches 0 at MaxJumpTime. At
                     // jumpTime 1/60, (0.0476)^0.14 ≈ 0.653, so speed ≈ -4000 × 0.347 ≈ -1388.
-                    velocityY = JumpLaunchVelocity * (1f - (float)Math.Pow(jumpTime / MaxJumpTime, 0.14000000059604645));
+                    velocityY = JumpLaunchVelocity * (1f - (float)Math.Pow(jumpTime / MaxJumpTime, JumpControlPower));
                 }
                 else
                 {
