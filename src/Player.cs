@@ -739,14 +739,14 @@ namespace TwinBee
                     var transparentColor = color.ToVector4();
                     // Older entries fade and shrink. With ghosting 30, hurt 1 and a full list,
                     // entry i = 15 gets alpha 0.5 and scale 0.75, and i = 30 gets alpha 0.
-                    transparentColor.W = hurt * (1f - (1f / (float)ghosting * (float)i));
+                    transparentColor.W = hurt * (1f - (1f / ghosting * i));
                     color = new Color(transparentColor);
                     
 
 
 
                     if (ischeck)
-                      spriteBatch.Draw(sprite.Animation.Texture, trails[i - 1],sourceRectangle, color, 0, sprite.Origin, (1f - (0.5f / ghosting * (float)i)),flip, 0f);
+                      spriteBatch.Draw(sprite.Animation.Texture, trails[i - 1],sourceRectangle, color, 0, sprite.Origin, (1f - (0.5f / ghosting * i)),flip, 0f);
                 }
 
             }
